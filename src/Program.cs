@@ -8,7 +8,7 @@ namespace EmailDeactivate
     {
         #region "Local Variables"
         private static SqlConnection sqlConn=null; 
-        private static string ConnectionString="Data Source=203.0.113.10;" + "Initial Catalog=dvdshrink;" + "User ID=YOUR_DB_USER;pwd=YOUR_DB_PASSWORD";
+        private static string ConnectionString=Environment.GetEnvironmentVariable("EMAILDEACTIVATE_DB") ?? "Data Source=203.0.113.10;" + "Initial Catalog=dvdshrink;" + "User ID=YOUR_DB_USER;pwd=YOUR_DB_PASSWORD";
         private static SqlCommand sqlCmd = null;
         #endregion
 
