@@ -26,12 +26,14 @@ while True:
             r = b'\xe3\10\0\7\5\11\4\xd0\0\x34\0\xad\12\0\1\x74\0\0\4\0' + bytes(4) + b'\xfd' + DONE
         else:  # RPC: name, NVARCHAR parameters
             p = word(0)
-            call = [text(p + 2, 2 * word(p))]
-            p += 4 + 2 * word(p)
+            n = 2 * word(p)
+            call = [text(p + 2, n)]
+            p += 4 + n
             while p < len(b):
                 n = 2 * b[p]
-                call.append(text(p + 1, n) + '=' + text(p + n + 12, word(p + n + 10)))
-                p += n + 12 + word(p + n + 10)
+                v = word(p + n + 10)
+                call.append(text(p + 1, n) + '=' + text(p + n + 12, v))
+                p += n + 12 + v
             print(' '.join(call), flush=True)
             r = b'\xfe' + DONE + b'\xfd' + DONE
         c.sendall(struct.pack('>BBHHBB', 4, 1, len(r) + 8, 0, 1, 0) + r)
