@@ -41,7 +41,7 @@ namespace EmailDeactivate
            sqlConn.Open();    //Open Connection
            sqlCmd = new System.Data.SqlClient.SqlCommand("sp_Deactivate_Email_Id", sqlConn);
            sqlCmd.CommandType =System.Data.CommandType.StoredProcedure;
-           sqlCmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@pEmailAddress",EmailAdd.ToString()));
+           sqlCmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@pEmailAddress",EmailAdd));
            sqlCmd.ExecuteNonQuery();    //Excute Command
            sqlCmd.Dispose();
            sqlConn.Close();
